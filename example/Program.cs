@@ -20,9 +20,12 @@ while ((line = Console.ReadLine()) != null)
 		Scene.player.healthController.TakeDamage(float.Parse(words[1]), HealthController.DamagerType.Enemy);
 	else if (words[0] == "close")
 		UICanvasController.Instance.DisableCanvases();
-	else if (words[0] == "infinity" && Scene.toggle.gameObject.activeSelf)
-		Scene.toggle.OnValueChange(words[1] == "on");
-	else if (words[0] != "infinity")
+	else if (words[0] == "infinity")
+	{
+		if (Scene.toggle.gameObject.activeSelf)
+			Scene.toggle.OnValueChange(words[1] == "on");
+	}
+	else
 	{
 		// Holds the inputs and lets go of them in the last frame.
 		Input.axes["Horizontal"] = (words.Contains("D") ? 1 : 0) - (words.Contains("A") ? 1 : 0);

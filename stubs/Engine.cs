@@ -167,10 +167,11 @@ namespace UnityEngine
 			b.GetType().GetMethod(message, members)?.Invoke(b, BindingFlags.DoNotWrapExceptions, null, args, null);
 
 		static IEnumerable<GameObject> Active() => objects.ToArray().Where(g => !g.destroyed && g.activeInHierarchy);
+		static IEnumerable<MonoBehaviour> Behaviours() => Active().SelectMany(g => g.components.OfType<MonoBehaviour>().ToArray());
 
 		static void Each(string message, bool started = true)
 		{
-			foreach (var b in Active().SelectMany(g => g.components.OfType<MonoBehaviour>().ToArray()).Where(b => b.enabled && b.started == started))
+			foreach (var b in Behaviours().Where(b => b.enabled && b.started == started))
 			{
 				b.started = true;
 				Send(b, message);
@@ -186,7 +187,7 @@ namespace UnityEngine
 			Time.realtimeSinceStartup += dt;
 			Each("Start", false);
 			Each("Update");
-			foreach (var b in Active().SelectMany(g => g.components.OfType<MonoBehaviour>().ToArray()))
+			foreach (var b in Behaviours())
 				b.Resume();
 			Each("LateUpdate");
 			Triggers();

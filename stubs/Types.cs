@@ -94,19 +94,25 @@ namespace UnityEngine
 	{
 		const string file = "PlayerPrefs.txt";
 
-		static Dictionary<string, int> Read() => File.Exists(file)
+		static Dictionary<string, int> prefs;
+
+		// Read once; written on each change.
+		static Dictionary<string, int> Prefs => prefs ??= File.Exists(file)
 			? File.ReadAllLines(file).Select(l => l.Split('=')).ToDictionary(p => p[0], p => int.Parse(p[1])) : new();
 
-		public static int GetInt(string key) => Read().GetValueOrDefault(key);
+		public static int GetInt(string key) => Prefs.GetValueOrDefault(key);
 
 		public static void SetInt(string key, int value)
 		{
-			var prefs = Read();
-			prefs[key] = value;
+			Prefs[key] = value;
 			File.WriteAllLines(file, prefs.Select(p => p.Key + "=" + p.Value));
 		}
 
-		public static void DeleteAll() => File.Delete(file);
+		public static void DeleteAll()
+		{
+			prefs = new();
+			File.Delete(file);
+		}
 	}
 
 	public static class Debug
