@@ -3,7 +3,7 @@ using UnityEngine.Events;
 
 public class HealthController : MonoBehaviour
 {
-    [SerializeField] public float maxHealth = 100;
+    public float maxHealth = 100;
     public float healPower = 1;
     public UnityEvent onHealthChange;
     public UnityEvent onDead;
@@ -27,8 +27,7 @@ public class HealthController : MonoBehaviour
                 value = maxHealth;
             if(value <= 0)
             {
-                value = 0;
-                _health = value; 
+                _health = 0;
                 // onDead fires on every set at or below zero, so further damage to a dead target
                 // raises it again.
                 onDead?.Invoke();
@@ -56,7 +55,7 @@ public class HealthController : MonoBehaviour
     public void TakeDamage(float damage, DamagerType damager)
     {
         // Damage from the same side as the target is ignored entirely, with no onDamage event.
-        if (Equals(damager, damagerType))
+        if (damager == damagerType)
             return;
             
         onDamage.Invoke();
@@ -79,9 +78,8 @@ public class HealthController : MonoBehaviour
     /// <summary>
     /// Return true when damagerType of damager is not equals damagerType of damage target
     /// </summary>
-    [Tooltip("Return true when damagerType of damager is not equals damagerType of damage target")]
     public bool CanDamage(DamagerType damager)
     {        
-        return !Equals(damager, damagerType);
+        return damager != damagerType;
     }
 }

@@ -195,14 +195,7 @@ namespace UnityEngine
 		public override bool keepWaiting => !predicate();
 	}
 
-	public class SerializeField : Attribute { }
-
 	public class HideInInspector : Attribute { }
-
-	public class Tooltip : Attribute
-	{
-		public Tooltip(string tooltip) { }
-	}
 }
 
 namespace UnityEngine.Events
