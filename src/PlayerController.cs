@@ -50,7 +50,7 @@ public class PlayerController : MonoBehaviour
         healthController.onDamage.AddListener(OnDamage);
         StartCoroutine(Attack_C());
         StartCoroutine(Dash_C());
-        StartCoroutine(PickUP());
+        StartCoroutine(PickUp_C());
     }
     void Update()
     {
@@ -59,8 +59,8 @@ public class PlayerController : MonoBehaviour
             stepsSource.Pause();
             return;
         }
-        // The dash timer counts down to 0 and never goes negative. Line 107 scales the dash push
-        // by it, so a dash starts strong and fades out linearly.
+        // The dash timer counts down to 0 and never goes negative. The Move call at the end of
+        // Update scales the dash push by it, so a dash starts strong and fades out linearly.
         _dashTimer = _dashTimer - Time.deltaTime > 0 ? _dashTimer - Time.deltaTime : 0;
         _attackTimer -= _attackTimer > 0 ? Time.deltaTime : 0;
 
@@ -79,8 +79,8 @@ public class PlayerController : MonoBehaviour
         }
         hpBar.fillAmount = Mathf.Clamp(healthController.Health / healthController.maxHealth, 0, 1);
         // The damage flash fades by 0.25 alpha per second, so a full flash clears in 4 s.
-        float v = hpView.color.a > 0 ? Time.deltaTime / 4f : 0;
-        hpView.color = new Color(hpView.color.r, hpView.color.g, hpView.color.b, hpView.color.a - v);
+        float fade = hpView.color.a > 0 ? Time.deltaTime / 4f : 0;
+        hpView.color = new Color(hpView.color.r, hpView.color.g, hpView.color.b, hpView.color.a - fade);
         // Keep the sword's current mirrored side (sign of x) while scaling it by range.
         float sign = Mathf.Sign(sword.transform.localScale.x);
         sword.transform.localScale = new Vector3(sign * range, range, 1);
@@ -92,14 +92,14 @@ public class PlayerController : MonoBehaviour
         float vertical = Input.GetAxis("Vertical");
         // y = 1 is included before normalizing, so zero input never normalizes a zero vector. Full
         // input on one axis gives about 0.707 on it, not 1.
-        Vector3 v3 = Vector3.Normalize(new Vector3(horizontal, 1, vertical));
-        Vector3 xz = new Vector3(v3.x, 0, v3.z);
-        float s = speed * currentAttackMultiplier;
-        // currentSpeed only drives the animation and step sound. Movement uses s and the axis
-        // values.
+        Vector3 direction = Vector3.Normalize(new Vector3(horizontal, 1, vertical));
+        Vector3 moveAxis = new Vector3(direction.x, 0, direction.z);
+        float moveSpeed = speed * currentAttackMultiplier;
+        // currentSpeed only drives the animation and step sound. Movement uses moveSpeed and the
+        // axis values.
         if (Input.GetButton("Horizontal") || Input.GetButton("Vertical"))
         {
-            currentSpeed = s;
+            currentSpeed = moveSpeed;
             stepsSource.UnPause();
         }
         else
@@ -112,7 +112,7 @@ public class PlayerController : MonoBehaviour
         animator.SetFloat("Speed", currentSpeed);
 
         SetLookRotation();
-        _cc.Move(xz * Time.deltaTime * s + _dashAxis * _dashTimer * Time.deltaTime * speed * 2);
+        _cc.Move(moveAxis * Time.deltaTime * moveSpeed + _dashAxis * _dashTimer * Time.deltaTime * speed * 2);
     }
     public void OnDamage()
     {
@@ -173,13 +173,13 @@ public class PlayerController : MonoBehaviour
 
             float horizontal = Input.GetAxis("Horizontal");
             float vertical = Input.GetAxis("Vertical");
-            Vector3 v3 = Vector3.Normalize(new Vector3(horizontal, 1, vertical));
+            Vector3 direction = Vector3.Normalize(new Vector3(horizontal, 1, vertical));
             // With no input this is zero, so the dash moves nothing but still uses the cooldown.
-            _dashAxis = new Vector3(v3.x, 0, v3.z);
+            _dashAxis = new Vector3(direction.x, 0, direction.z);
             _dashTimer = 0.5f;
         }
     }
-    public IEnumerator PickUP()
+    public IEnumerator PickUp_C()
     {
         while (true)
         {
@@ -200,9 +200,9 @@ public class PlayerController : MonoBehaviour
         Vector3 worldMousePos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
         // Flatten both points so height does not tilt the look direction.
         worldMousePos.y = 0;
-        Vector3 gizmoPos = transform.position;
-        gizmoPos.y = 0;
-        Vector3 lookDir = (worldMousePos - gizmoPos).normalized;
+        Vector3 playerPos = transform.position;
+        playerPos.y = 0;
+        Vector3 lookDir = (worldMousePos - playerPos).normalized;
         float lookAngle = Mathf.Atan2(lookDir.z, lookDir.x) * Mathf.Rad2Deg - 90;
 
         transform.rotation = Quaternion.Euler(90, 0, lookAngle);
