@@ -52,7 +52,7 @@ public class Final : MonoBehaviour
 		PlayerController.Instance.transform.position = playerPostion.position;
 		PlayerController.Instance.transform.rotation = playerPostion.rotation;
 		// Total cutscene length is 1.25 + 5.75 + 5.4 = 12.4 seconds before the boss appears.
-		yield return new WaitForSecondsRealtime(5f + 0.75f);
+		yield return new WaitForSecondsRealtime(5.75f);
 		virtualCamera.m_Lens.OrthographicSize = 7.5f;
 		defaultMap.SetActive(false);
 		abyssMap.SetActive(true);
