@@ -79,20 +79,20 @@ public class Item : MonoBehaviour
         Vector3 playerPosition = PlayerController.Instance.transform.position;
         if (availableItems.Count <= 0)
             return null;
-        float minDistance = 99999;
-        Item itemNearest = null;
+        float nearestDistance = 99999;
+        Item nearestItem = null;
         foreach (var item in availableItems)
         {
             float distance = Vector3.Distance(playerPosition, item.transform.position);
             // Distance is checked again because availableItems is only refreshed in Update and may
             // be a frame old.
-            if (distance < minDistance && distance <= 2f)
+            if (distance < nearestDistance && distance <= 2f)
             {
-                itemNearest = item;
-                minDistance = distance;
+                nearestItem = item;
+                nearestDistance = distance;
             }
         }
-        return itemNearest;
+        return nearestItem;
     }
 
     public void PickUp()
